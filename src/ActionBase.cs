@@ -430,7 +430,7 @@ namespace VALRELIO.Org.Action
         /// <returns></returns>
         public string getFileSrc(string fileSrc)
         {
-            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"FileStorage\DataFiles\Temp");
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FileStorage", "DataFiles", "Temp");
             if (!Directory.Exists(path))
             {
                 string parentPath = string.Empty;
@@ -442,7 +442,7 @@ namespace VALRELIO.Org.Action
                 {
                     throw;
                 }
-                path = Path.Combine(parentPath, @"data\valrelio-default\FileStorage\DataFiles\Temp");
+                path = Path.Combine(parentPath, "data", "valrelio-default", "FileStorage", "DataFiles", "Temp");
             }
             string tempFile = Path.Combine(path, fileSrc);
 

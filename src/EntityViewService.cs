@@ -10,13 +10,8 @@ using VALRELIO.Runtime.Biz.Service;
 using VALRELIO.Runtime.Biz.Query;
 using System.Linq.Expressions;
 using VALRELIO.Runtime.Common;
-using VALRELIO.Runtime.DataObject.Entity;
 using VALRELIO.Runtime.Metadata.Model.Entity;
-using VALRELIO.Runtime.DataObject;
 using VALRELIO.Runtime.Metadata.Model.Enums;
-using VALRELIO.Runtime.Common.Collection;
-using VALRELIO.Runtime.DataProvider.ObjectConvert;
-using VALRELIO.Runtime.DataProvider.Persist.DataSource;
 namespace VALRELIO.Org.Action
 {
     /// <summary>

@@ -1,7 +1,5 @@
 using System;
 using VALRELIO.Org.Services;
-using VALRELIO.Runtime.Reflection;
-using VALRELIO.Runtime.Biz.TransactionAction;
 
 namespace VALRELIO.Org.Action
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Web;
 using VALRELIO.Runtime.Common.Context;
-using VALRELIO.Runtime.Common.Security;
 
 namespace VALRELIO.Org.Action
 {

@@ -1,16 +1,11 @@
 using System;
 using VALRELIO.Org.Entities;
 using VALRELIO.Org.Services;
-using VALRELIO.Runtime.Core;
 using VALRELIO.Runtime.WebUI.Controllers;
-using VALRELIO.Runtime.Common.OQL;
 using VALRELIO.Runtime.Common;
-using VALRELIO.Runtime.Biz.OQL;
 using VALRELIO.Runtime.Metadata;
 using VALRELIO.Runtime.Biz;
 using VALRELIO.Runtime.DataService;
-using VALRELIO.Runtime.DataObject;
-using VALRELIO.Runtime.Business;
 
 namespace VALRELIO.Org.Action
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using VALRELIO.Org.Services;
 using VALRELIO.Org.Entities;
-using VALRELIO.Runtime.Biz.Action;
 using VALRELIO.Runtime.Biz.Query;
 using VALRELIO.Runtime.Biz.Service;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
-using VALRELIO.Runtime.Biz.Action;
 using VALRELIO.Org.Services;
 using VALRELIO.Org.Entities;
 using VALRELIO.Runtime.Biz.Service;
 using VALRELIO.Runtime.WebUI.Controllers;
-using VALRELIO.Runtime.DataObject.Entity;
 using VALRELIO.Services.TrustManagement.Entities;
 using VALRELIO.Services.TrustManagement.Services;
 

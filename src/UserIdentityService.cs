@@ -9,7 +9,6 @@ using VALRELIO.Runtime.Biz.Service;
 using VALRELIO.Runtime.Biz.Query;
 using System.Linq.Expressions;
 using VALRELIO.Runtime.Common;
-using VALRELIO.Runtime.DataObject.Entity;
 using VALRELIO.Services.ESignature.Core.Server;
 
 namespace VALRELIO.Org.Action

@@ -5,7 +5,6 @@ using System.Web;
 using VALRELIO.Org.Entities;
 using VALRELIO.Org.Services;
 using VALRELIO.Runtime.Biz;
-using VALRELIO.Runtime;
 using System.Linq.Expressions;
 using VALRELIO.Runtime.Biz.Service;
 using VALRELIO.Runtime.Common;
