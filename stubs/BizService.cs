@@ -83,6 +83,17 @@ namespace VALRELIO.Runtime.Biz.Service
         }
 
         /// <summary>
+        /// 分页查询：pageIndex 从1开始，isCount 时统计总数，否则总数为0
+        /// </summary>
+        protected PagedList<E> QueryPage<E>(string sql, int pageIndex, int pageSize, bool isCount, params object[] values) where E : new()
+        {
+            int total = isCount ? Convert.ToInt32(GSqlDataAccess.ExecuteScalar(DataSourceName, "SELECT COUNT(*) FROM (" + sql + ")", values)) : 0;
+            List<E> rows = Query<E>(sql + " LIMIT @p" + values.Length + " OFFSET @p" + (values.Length + 1),
+                values.Concat(new object[] { pageSize, (pageIndex - 1) * pageSize }).ToArray());
+            return new PagedList<E>(rows, total, pageSize, pageIndex);
+        }
+
+        /// <summary>
         /// 插入实体，设置并返回新主键
         /// </summary>
         protected long Insert<E>(E entity)

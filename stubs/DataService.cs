@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
@@ -59,26 +60,22 @@ namespace VALRELIO.Runtime.DataService
                 values = values ?? new object[0];
                 command.CommandText = Regex.Replace(sql, @"@p(\d+)\b", m =>
                 {
-                    int index = int.Parse(m.Groups[1].Value);
-                    IEnumerable list = values[index] as IEnumerable;
-                    if (list == null || values[index] is string || values[index] is byte[])
-                    {
-                        return m.Value;
-                    }
-                    string names = string.Empty;
-                    int n = 0;
-                    foreach (object item in list)
-                    {
-                        names += (n == 0 ? "" : ",") + m.Value + "_" + n;
-                        command.Parameters.AddWithValue(m.Value + "_" + n++, Bindable(item));
-                    }
-                    return names;
+                    IEnumerable list = values[int.Parse(m.Groups[1].Value)] as IEnumerable;
+                    return list == null || list is string || list is byte[] ? m.Value
+                        : string.Join(",", list.Cast<object>().Select((item, n) => m.Value + "_" + n));
                 });
                 for (int i = 0; i < values.Length; i++)
                 {
-                    if (!(values[i] is IEnumerable) || values[i] is string || values[i] is byte[])
+                    IEnumerable list = values[i] as IEnumerable;
+                    if (list == null || list is string || list is byte[])
                     {
                         command.Parameters.AddWithValue("@p" + i, Bindable(values[i]));
+                        continue;
+                    }
+                    int n = 0;
+                    foreach (object item in list)
+                    {
+                        command.Parameters.AddWithValue("@p" + i + "_" + n++, Bindable(item));
                     }
                 }
                 connection.Open();

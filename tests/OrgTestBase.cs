@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using VALRELIO.Org.Action;
+using VALRELIO.Org.Entities;
 using VALRELIO.Runtime.Common.Context;
 using VALRELIO.Runtime.DataService;
 using Xunit;
@@ -49,6 +50,24 @@ namespace VALRELIO.Org.Tests
         protected static object Sql(string sql, params object[] values)
         {
             return GSqlDataAccess.ExecuteScalar("valrelio-default", sql, values);
+        }
+
+        /// <summary>
+        /// Adds a dept through DeptService: a root when parentId is 0.
+        /// </summary>
+        protected static long Dept(string name, long parentId = 0, DeptType type = DeptType.部门)
+        {
+            Dept dept = new Dept { Name = name, Code = name, ParentNodeId = parentId, DeptType = type, ViewTypeId = 1 };
+            return (parentId == 0 ? new DeptService().CreateDeptRoot(dept) : new DeptService().AddChildDept(dept)).DeptId;
+        }
+
+        /// <summary>
+        /// The ids that a query answers, joined with ",".
+        /// </summary>
+        protected static string Ids(string sql, params object[] values)
+        {
+            System.Data.DataTable table = GSqlDataAccess.SelectDataSet("valrelio-default", sql, values).Tables[0];
+            return string.Join(",", System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<System.Data.DataRow>(table.Rows), r => r[0]));
         }
 
         public void Dispose()
