@@ -16,12 +16,9 @@ namespace VALRELIO.Org.Biz
     {
         private const string Subtree = "SELECT F_DEPT_ID FROM T_ORG_DEPT_REL WHERE F_PARENT_ID = @p0";
 
-        /// <summary>
-        /// 关键字条件：名称或编码包含参数 p，参数为空时不过滤
-        /// </summary>
         private static string Key(string p)
         {
-            return " AND (IFNULL(" + p + ", '') = '' OR d.F_NAME LIKE '%' || " + p + " || '%' OR d.F_CODE LIKE '%' || " + p + " || '%')";
+            return OrgUtils.KeyFilter("d", p);
         }
 
         private static string Kinds(bool incDummyDept, bool includePost)

@@ -13,6 +13,14 @@ namespace VALRELIO.Org.Services
     public static class OrgUtils
     {
         /// <summary>
+        /// 关键字条件：表别名 alias 的名称或编码包含参数 p，参数为空时不过滤
+        /// </summary>
+        internal static string KeyFilter(string alias, string p)
+        {
+            return " AND (IFNULL(" + p + ", '') = '' OR " + alias + ".F_NAME LIKE '%' || " + p + " || '%' OR " + alias + ".F_CODE LIKE '%' || " + p + " || '%')";
+        }
+
+        /// <summary>
         /// 当前用户某层级的部门：部门ID -> 名称；unitId 大于0时只保留该单位及其下级中的部门
         /// </summary>
         /// <param name="userId">用户ID</param>
