@@ -325,14 +325,14 @@ namespace VALRELIO.Org.Action
         /// <summary>
         /// 将用户移除岗位
         /// </summary>
-        /// <param name="userRelIds">用户Id</param>
+        /// <param name="userRelIds">用户关系Id</param>
         /// <returns></returns>
         public int RemoveUsersFromPost(long[] userRelIds)
         {
             logger.WriteTraceLog(LogLevel.Debug, "从岗位删除：" + String.Join(",", userRelIds));
             if (!CheckPermisson("VALRELIO.Org.UserBizForm.UpdateUser"))
             {
-                CheckUserArrPremission(userRelIds, RequestType.Delete.ConvertToInt());
+                CheckUserArrPremission(userRelIds, RequestType.Remove.ConvertToInt());
             }
             return this.getService<IUserRelService>().RemoveUsersFromPost(userRelIds);
         }
