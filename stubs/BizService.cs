@@ -87,7 +87,7 @@ namespace VALRELIO.Runtime.Biz.Service
         /// </summary>
         protected PagedList<E> QueryPage<E>(string sql, int pageIndex, int pageSize, bool isCount, params object[] values) where E : new()
         {
-            int total = isCount ? Convert.ToInt32(GSqlDataAccess.ExecuteScalar(DataSourceName, "SELECT COUNT(*) FROM (" + sql + ")", values)) : 0;
+            int total = isCount ? (int)Scalar("SELECT COUNT(*) FROM (" + sql + ")", values) : 0;
             List<E> rows = Query<E>(sql + " LIMIT @p" + values.Length + " OFFSET @p" + (values.Length + 1),
                 values.Concat(new object[] { pageSize, (pageIndex - 1) * pageSize }).ToArray());
             return new PagedList<E>(rows, total, pageSize, pageIndex);
@@ -119,6 +119,14 @@ namespace VALRELIO.Runtime.Biz.Service
                 + string.Join(",", columns.Select((p, i) => p.GetCustomAttribute<ColumnAttribute>().Name + "=@p" + i))
                 + " WHERE " + key.GetCustomAttribute<ColumnAttribute>().Name + "=@p" + columns.Length;
             return GSqlDataAccess.ExecuteNonQuery(DataSourceName, sql, columns.Select(p => p.GetValue(entity)).Concat(new[] { key.GetValue(entity) }).ToArray());
+        }
+
+        /// <summary>
+        /// 执行查询，返回第一行第一列的整数值
+        /// </summary>
+        protected long Scalar(string sql, params object[] values)
+        {
+            return Convert.ToInt64(GSqlDataAccess.ExecuteScalar(DataSourceName, sql, values));
         }
 
         protected int Execute(string sql, params object[] values)

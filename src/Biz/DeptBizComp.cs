@@ -1,11 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using VALRELIO.Org.Entities;
 using VALRELIO.Org.Services;
 using VALRELIO.Runtime.Biz;
 using VALRELIO.Runtime.Biz.Service;
-using VALRELIO.Runtime.DataService;
 
 namespace VALRELIO.Org.Biz
 {
@@ -29,11 +27,6 @@ namespace VALRELIO.Org.Biz
         private Dept[] Depts(string where, params object[] values)
         {
             return Query<Dept>("SELECT d.* FROM T_ORG_DEPT d WHERE " + where + " ORDER BY d.F_NODE_LEVEL, d.F_ORDER", values).ToArray();
-        }
-
-        private long Scalar(string sql, params object[] values)
-        {
-            return Convert.ToInt64(GSqlDataAccess.ExecuteScalar(DataSourceName, sql, values));
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace VALRELIO.Org.Biz
         /// </summary>
         protected string DeleteType(long id, bool flag, string typeName)
         {
-            long used = (long)Runtime.DataService.GSqlDataAccess.ExecuteScalar(DataSourceName, "SELECT COUNT(*) FROM T_ORG_DEPT WHERE " + keyColumn + " = @p0", id);
+            long used = Scalar("SELECT COUNT(*) FROM T_ORG_DEPT WHERE " + keyColumn + " = @p0", id);
             if (used > 0)
             {
                 if (!flag)

@@ -1,10 +1,8 @@
-using System;
 using System.Linq;
 using VALRELIO.Org.Entities;
 using VALRELIO.Org.Services;
 using VALRELIO.Runtime.Biz;
 using VALRELIO.Runtime.Biz.Service;
-using VALRELIO.Runtime.DataService;
 
 namespace VALRELIO.Org.Biz
 {
@@ -164,18 +162,18 @@ namespace VALRELIO.Org.Biz
 
         public int GetMaxUserOrder()
         {
-            return Convert.ToInt32(GSqlDataAccess.ExecuteScalar(DataSourceName, "SELECT IFNULL(MAX(F_ORDER), 0) + 1 FROM T_ORG_USER_REL"));
+            return (int)Scalar("SELECT IFNULL(MAX(F_ORDER), 0) + 1 FROM T_ORG_USER_REL");
         }
 
         public int IsContainsUserCode(long userId, string userCode)
         {
-            return Convert.ToInt32(GSqlDataAccess.ExecuteScalar(DataSourceName, "SELECT COUNT(*) FROM T_ORG_USER WHERE F_CODE = @p1 AND F_USER_ID <> @p0", userId, userCode));
+            return (int)Scalar("SELECT COUNT(*) FROM T_ORG_USER WHERE F_CODE = @p1 AND F_USER_ID <> @p0", userId, userCode);
         }
 
         public int ChangeUsersMainDept(long[] userRelIds, long deptId)
         {
             Execute("UPDATE T_ORG_USER_REL SET F_DEPT_ID = @p1 WHERE F_USER_REL_ID IN (@p0)", userRelIds, deptId);
-            return Convert.ToInt32(GSqlDataAccess.ExecuteScalar(DataSourceName, "SELECT IFNULL(MAX(F_ORDER), 0) FROM T_ORG_USER_REL WHERE F_DEPT_ID = @p0", deptId));
+            return (int)Scalar("SELECT IFNULL(MAX(F_ORDER), 0) FROM T_ORG_USER_REL WHERE F_DEPT_ID = @p0", deptId);
         }
 
         public int ChangeDeptByDeptIdAndUserId(QueryUser[] queryUsers, long deptId)
