@@ -60,14 +60,13 @@ namespace VALRELIO.Runtime.DataService
                 values = values ?? new object[0];
                 command.CommandText = Regex.Replace(sql, @"@p(\d+)\b", m =>
                 {
-                    IEnumerable list = values[int.Parse(m.Groups[1].Value)] as IEnumerable;
-                    return list == null || list is string || list is byte[] ? m.Value
-                        : string.Join(",", list.Cast<object>().Select((item, n) => m.Value + "_" + n));
+                    IEnumerable list = Expanded(values[int.Parse(m.Groups[1].Value)]);
+                    return list == null ? m.Value : string.Join(",", list.Cast<object>().Select((item, n) => m.Value + "_" + n));
                 });
                 for (int i = 0; i < values.Length; i++)
                 {
-                    IEnumerable list = values[i] as IEnumerable;
-                    if (list == null || list is string || list is byte[])
+                    IEnumerable list = Expanded(values[i]);
+                    if (list == null)
                     {
                         command.Parameters.AddWithValue("@p" + i, Bindable(values[i]));
                         continue;
@@ -81,6 +80,14 @@ namespace VALRELIO.Runtime.DataService
                 connection.Open();
                 return action(command);
             }
+        }
+
+        /// <summary>
+        /// The items of a value that expands in place (an array or list, not a string or byte[]), else null.
+        /// </summary>
+        private static IEnumerable Expanded(object value)
+        {
+            return value is string || value is byte[] ? null : value as IEnumerable;
         }
 
         private static object Bindable(object value)
