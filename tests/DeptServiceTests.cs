@@ -90,18 +90,20 @@ namespace VALRELIO.Org.Tests
         public void DeptsAreCopiedMergedAndSplit()
         {
             long root = Dept("总部"), finance = Dept("财务部", root), account = Dept("会计科", finance), hr = Dept("人事部", root);
-            Sql("INSERT INTO T_ORG_USER_REL (F_USER_ID, F_DEPT_ID, F_IS_MAIN_REL) VALUES (1, @p0, 1), (2, @p1, 1)", account, hr);
+            Sql("INSERT INTO T_ORG_USER_REL (F_USER_ID, F_DEPT_ID, F_IS_MAIN_REL) VALUES (1, @p0, 1), (2, @p1, 1);"
+                + " UPDATE T_ORG_DEPT SET F_VIEW_TYPE_ID = 2 WHERE F_DEPT_ID = @p1", account, hr);
 
             long copy = service.CopyDepts(finance, hr, new Dept { Name = "财务部副本" }, true, true, true);
             Assert.Equal("会计科", Names(service.GetChildDepts(copy, true, true)));
             Assert.Equal("1:0", Ids("SELECT F_USER_ID || ':' || F_IS_MAIN_REL FROM T_ORG_USER_REL WHERE F_DEPT_ID IN (SELECT F_DEPT_ID FROM T_ORG_DEPT WHERE F_PARENT_ID = @p0)", copy));
             Assert.Equal(finance + ":" + copy, Ids("SELECT F_SOURCE_ID || ':' || F_TARGET_ID FROM T_ORG_DEPT_MAP"));
+            Assert.Equal("2,2", Ids("SELECT F_VIEW_TYPE_ID FROM T_ORG_DEPT WHERE F_DEPT_ID IN (SELECT F_DEPT_ID FROM T_ORG_DEPT_REL WHERE F_PARENT_ID = @p0)", copy));
 
-            Dept merged = service.GetDeptBeforeMerger(new[] { finance, hr });
-            Assert.Equal("财务部、人事部", merged.Name);
-            long mergedId = service.DeptsMerger(merged, new[] { finance, hr }).DeptId;
-            Assert.Equal("会计科,财务部副本", Names(service.GetChildDepts(mergedId, true, true)));
-            Assert.Equal("2", Ids("SELECT F_USER_ID FROM T_ORG_USER_REL WHERE F_DEPT_ID = @p0", mergedId));
+            Dept merged = service.GetDeptBeforeMerger(new[] { account, finance, hr });
+            Assert.Equal("会计科、财务部、人事部", merged.Name);
+            long mergedId = service.DeptsMerger(merged, new[] { account, finance, hr }).DeptId;
+            Assert.Equal("财务部副本", Names(service.GetChildDepts(mergedId, true, true)));
+            Assert.Equal(root + ":1,2", service.GetDeptByDeptId(mergedId).ParentNodeId + ":" + Ids("SELECT F_USER_ID FROM T_ORG_USER_REL WHERE F_DEPT_ID = @p0 ORDER BY 1", mergedId));
             Assert.Null(service.GetDeptByDeptId(hr));
 
             long rel = (long)Sql("SELECT F_USER_REL_ID FROM T_ORG_USER_REL WHERE F_DEPT_ID = @p0", mergedId);

@@ -48,7 +48,7 @@ namespace VALRELIO.Org.Tests
         {
             long root = Dept("总部"), finance = Dept("财务部", root), account = Dept("会计科", finance), post = Dept("出纳岗", finance, DeptType.岗位);
             Sql("INSERT INTO T_ORG_USER (F_USER_ID, F_CODE, F_NAME) VALUES (1, 'u1', '张三'), (2, 'u2', '李四'), (3, 'u3', '王五');"
-                + " INSERT INTO T_ORG_USER_REL (F_USER_ID, F_DEPT_ID, F_POST_ID, F_IS_MAIN_REL) VALUES (1, @p0, 0, 1), (2, @p1, 0, 1), (3, @p2, @p3, 1)", root, account, finance, post);
+                + " INSERT INTO T_ORG_USER_REL (F_USER_ID, F_DEPT_ID, F_POST_ID, F_IS_MAIN_REL) VALUES (1, @p0, 0, 0), (2, @p1, 0, 1), (3, @p2, @p3, 1)", root, account, finance, post);
             long group = groups.AddRoleGroup(new RoleGroup { Name = "系统" }).RoleGroupId, child = groups.AddRoleGroup(new RoleGroup { Name = "子组", ParentId = group }).RoleGroupId;
             Role admin = Role("管理员", group, 1, 0), finances = Role("财务", child, finance, 1), cashier = Role("出纳", child, post, 2);
 
@@ -59,6 +59,7 @@ namespace VALRELIO.Org.Tests
             Assert.Equal("2:出纳", Names(cache.GetRolesByUserIdPage(3, 2, 1, true)));
             Assert.Equal("1:财务", Names(cache.GetRolesByDeptIdPage(finance, 1, 10, true)));
             Assert.Equal("2:u2", Names(cache.GetCacheUserQueryByRoleIdPage(finances.RoleId, 1, 1, true)));
+            Assert.Equal(1, ((QueryUser)cache.GetCacheUserQueryByRoleIdPage(admin.RoleId, 1, 1, false).Rows[0]).UserId);
 
             Assert.Equal("出纳岗", roles.GetRoleMemberTextByRoleId(cashier.RoleId));
             admin.Members = new[] { new CommonOrgObject { ObjectId = 1, ObjectType = 0 }, new CommonOrgObject { ObjectId = account, ObjectType = 1 } };

@@ -49,10 +49,10 @@ namespace VALRELIO.Org.Tests
             Assert.Equal(1, rels.IsContainsUserCode(a.UserId, "u2"));
             Assert.Equal(4, rels.GetMaxUserOrder());
 
-            Assert.Equal(1, rels.AddUserRelsToDepts(new[] { a.UserId }, new[] { hr, finance }));
+            Assert.Equal(2, rels.AddUserRelsToDepts(new[] { a.UserId, b.UserId }, new[] { hr, finance }));
             Assert.Equal(1, rels.SetUserRelIsLeader(new[] { c.UserRelId }, true));
-            Assert.Equal("2:u3,u1", Codes(rels.GetQueryUserByDeptIdPage(hr, 10, 1, true, 0, false)));
-            Assert.Equal("1:u1", Codes(rels.GetQueryUserByDeptIdPage(root, 10, 1, true, 2, true)));
+            Assert.Equal("3:u3,u1,u2", Codes(rels.GetQueryUserByDeptIdPage(hr, 10, 1, true, 0, false)));
+            Assert.Equal("2:u1,u2", Codes(rels.GetQueryUserByDeptIdPage(root, 10, 1, true, 2, true)));
             Assert.Equal("3:u1,u2,u3", Codes(rels.GetQueryUsersPage("u", 10, 1, true, true)));
             Assert.Equal("u2", rels.GetUsersByPostId(post.ToString()).Single().UserCode);
             Assert.Equal("u1", rels.GetDeptUsersByDeptId(finance.ToString()).Single().UserCode);
@@ -68,9 +68,12 @@ namespace VALRELIO.Org.Tests
             Assert.Equal("李四:9", new[] { rels.UpdateUser(edited) }.Select(u => u.UserName + ":" + u.Order).Single());
 
             Assert.Equal(9, rels.ChangeUsersMainDept(new[] { b.UserRelId }, hr));
-            Assert.Equal(1, rels.ChangeDeptByDeptIdAndUserId(new[] { new QueryUser { UserId = c.UserId, IsLeader = false } }, finance));
-            Assert.Equal(finance, rels.GetUserRelInCludePost(c.UserId, finance).DeptId);
-            Assert.Equal(1, rels.RemoveUsersFromPost(new[] { b.UserRelId }));
+            Assert.Equal("人事部:0:True", string.Join(",", rels.GetQuerUserByUserId(b.UserId).Select(u => u.DeptName + ":" + u.PostId + ":" + u.IsMainRel)));
+            QueryUser main = rels.GetQuerUserByUserId(c.UserId).Single();
+            main.PostId = post;
+            Assert.Equal(1, rels.ChangeDeptByDeptIdAndUserId(new[] { main }, finance));
+            Assert.Equal("财务部", rels.GetQuerUserByUserId(c.UserId).Single(u => u.IsMainRel).DeptName);
+            Assert.Equal(1, rels.RemoveUsersFromPost(new[] { rels.GetUserRelInCludePost(c.UserId, post).UserRelId }));
             Assert.Empty(rels.GetUsersByPostId(post.ToString()));
             Assert.Equal(1, rels.RemoveUserRel(new[] { partTime }, false));
             Assert.Equal(1, rels.RemoveUser(new[] { c.UserId }));

@@ -223,6 +223,7 @@ namespace VALRELIO.Org.Biz
                 {
                     long childId = child.DeptId;
                     child.ParentNodeId = to;
+                    child.ViewTypeId = 0;
                     Copy(childId, Add(child).DeptId, true, isCopyUser);
                 }
             }
@@ -236,6 +237,7 @@ namespace VALRELIO.Org.Biz
             {
                 first.Name = string.Join("、", deptIds.SelectMany(id => depts.Where(d => d.DeptId == id)).Select(d => d.Name));
                 first.DeptId = 0;
+                first.ParentNodeId = depts[0].ParentNodeId;
             }
             return first;
         }

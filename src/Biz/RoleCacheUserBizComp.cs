@@ -13,7 +13,8 @@ namespace VALRELIO.Org.Biz
     {
         private const string RolesOfUser = "SELECT r.* FROM T_ORG_ROLE r WHERE r.F_ROLE_ID IN (SELECT F_ROLE_ID FROM T_ORG_ROLE_CACHE_USER WHERE F_USER_ID = @p0) ORDER BY r.F_ROLE_ID";
 
-        private const string UsersOfRole = "SELECT r.*, u.F_CODE AS F_USER_CODE, u.F_NAME AS F_USER_NAME, d.F_NAME AS F_DEPT_NAME FROM T_ORG_ROLE_CACHE_USER c"
+        private const string UsersOfRole = "SELECT r.F_USER_REL_ID, u.F_USER_ID, r.F_DEPT_ID, r.F_POST_ID, r.F_IS_MAIN_REL, r.F_IS_LEADER, r.F_ORDER, r.F_STATE,"
+            + " u.F_CODE AS F_USER_CODE, u.F_NAME AS F_USER_NAME, d.F_NAME AS F_DEPT_NAME FROM T_ORG_ROLE_CACHE_USER c"
             + " JOIN T_ORG_USER u ON u.F_USER_ID = c.F_USER_ID LEFT JOIN T_ORG_USER_REL r ON r.F_USER_ID = u.F_USER_ID AND r.F_IS_MAIN_REL = 1"
             + " LEFT JOIN T_ORG_DEPT d ON d.F_DEPT_ID = r.F_DEPT_ID WHERE c.F_ROLE_ID = @p0 ORDER BY u.F_USER_ID";
 

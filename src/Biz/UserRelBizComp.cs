@@ -172,7 +172,10 @@ namespace VALRELIO.Org.Biz
 
         public int ChangeUsersMainDept(long[] userRelIds, long deptId)
         {
-            Execute("UPDATE T_ORG_USER_REL SET F_DEPT_ID = @p1 WHERE F_USER_REL_ID IN (@p0)", userRelIds, deptId);
+            Execute("UPDATE T_ORG_USER_REL SET F_IS_MAIN_REL = (SELECT MAX(o.F_IS_MAIN_REL) FROM T_ORG_USER_REL o WHERE o.F_USER_ID = T_ORG_USER_REL.F_USER_ID"
+                + " AND (o.F_DEPT_ID = @p1 OR o.F_USER_REL_ID = T_ORG_USER_REL.F_USER_REL_ID)), F_DEPT_ID = @p1, F_POST_ID = 0 WHERE F_USER_REL_ID IN (@p0);"
+                + " DELETE FROM T_ORG_USER_REL WHERE F_DEPT_ID = @p1 AND F_USER_REL_ID NOT IN (@p0)"
+                + " AND F_USER_ID IN (SELECT F_USER_ID FROM T_ORG_USER_REL WHERE F_USER_REL_ID IN (@p0))", userRelIds, deptId);
             return (int)Scalar("SELECT IFNULL(MAX(F_ORDER), 0) FROM T_ORG_USER_REL WHERE F_DEPT_ID = @p0", deptId);
         }
 
@@ -191,6 +194,10 @@ namespace VALRELIO.Org.Biz
                 {
                     queryUser.UserRelId = rel.UserRelId;
                     Update<UserRel>(queryUser);
+                }
+                if (queryUser.IsMainRel)
+                {
+                    SetUserRelMainDept(new[] { queryUser.UserRelId });
                 }
             }
             return queryUsers.Length;
