@@ -257,7 +257,6 @@ namespace VALRELIO.Org.Action
             {
                 return true;
             }
-            i = 0;//在集合中，包含的部门数
             string sql = string.Empty, relids = string.Empty;
             DataTable dt = null;
 
@@ -277,7 +276,8 @@ namespace VALRELIO.Org.Action
                             foreach (var DeptId in DeptIds)
                             {
 
-                                if (item["F_DEPT_ID"].ToString().Equals(DeptId))
+                                //直接授权的部门已计入，只加上仅作为子部门授权的部门
+                                if (!DeptList.Contains(DeptId) && item["F_DEPT_ID"].ToString().Equals(DeptId))
                                 {
                                     i++;
 

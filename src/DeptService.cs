@@ -143,6 +143,7 @@ namespace VALRELIO.Org.Action
         /// <returns></returns>
         public string MovePriorTo(long SourceEntityId, long TargetEntityId)
         {
+            CheckDeptPremission(SourceEntityId.ToString());
             return this.getService<IDeptService>().MovePriorTo(SourceEntityId, TargetEntityId).ToString();
         }
 
@@ -283,6 +284,7 @@ namespace VALRELIO.Org.Action
         public int ChangeParentDept(long deptId, long newParentId)
         {
             logger.WriteTraceLog(LogLevel.INFO, "更改了父部门：" + deptId);
+            CheckDeptPremission(deptId.ToString());
             CheckDeptPremission(newParentId.ToString());
             return this.getService<IDeptService>().ChangeParentDept(deptId, newParentId);
         }

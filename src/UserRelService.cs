@@ -15,7 +15,7 @@ namespace VALRELIO.Org.Action
 {
     public class UserRelService : ActionBase
     {
-        static IGTPLog logger = VALRELIOLogManager.GetLogger<DeptService>();
+        static IGTPLog logger = VALRELIOLogManager.GetLogger<UserRelService>();
 
         public UserRelService()
             : base(new EntityServiceAdapter<IUserRelService>())
@@ -95,12 +95,20 @@ namespace VALRELIO.Org.Action
 
         public int SetUserRelMainDept(long[] userRelId)
         {
+            if (!CheckPermisson("VALRELIO.Org.UserBizForm.UpdateUser"))
+            {
+                CheckUserArrPremission(userRelId, RequestType.Remove.ConvertToInt());
+            }
             return this.getService<IUserRelService>().SetUserRelMainDept(userRelId);
         }
 
         public int SetUserRelIsLeader(long[] userRelId, bool isLeader)
         {
             logger.WriteTraceLog(LogLevel.Debug, "设为负责人：" + String.Join(",", userRelId));
+            if (!CheckPermisson("VALRELIO.Org.UserBizForm.UpdateUser"))
+            {
+                CheckUserArrPremission(userRelId, RequestType.Remove.ConvertToInt());
+            }
             return this.getService<IUserRelService>().SetUserRelIsLeader(userRelId, isLeader);
         }
 

@@ -87,17 +87,22 @@ namespace VALRELIO.Org.Tests
             Assert.Throws<OrgOptException>(() => service.CreateDeptRoot(new Dept { Name = "x" }));
             Assert.Throws<OrgOptException>(() => service.RemoveDept(other, false));
             Assert.Throws<OrgOptException>(() => service.ChangeParentDept(account, other));
+            Assert.Throws<OrgOptException>(() => service.ChangeParentDept(other, finance));
+            Assert.Throws<OrgOptException>(() => service.MovePriorTo(other, account));
             Assert.Throws<OrgOptException>(() => service.CopyDepts(other, finance, new Dept { Name = "x" }, false, false, false));
             Assert.Equal(-1, service.GetDeptByDeptId(other).DeptId);
             Assert.Equal(account, service.GetDeptByDeptId(account).DeptId);
 
             Assert.Equal(1, rels.SetUserRelIsLeader(new[] { inside.UserRelId }, true));
+            Assert.Throws<OrgOptException>(() => rels.SetUserRelIsLeader(new[] { outside.UserRelId }, true));
+            Assert.Throws<OrgOptException>(() => rels.SetUserRelMainDept(new[] { outside.UserRelId }));
             Assert.Equal(1, rels.RemoveUsersFromPost(new[] { inside.UserRelId }));
             Assert.Throws<OrgOptException>(() => rels.RemoveUsersFromPost(new[] { outside.UserRelId }));
             Assert.Throws<OrgOptException>(() => rels.RemoveUserRel(new[] { outside.UserRelId }, false));
             Assert.Throws<OrgOptException>(() => rels.RemoveUser(new[] { inside.UserId, outside.UserId }));
             Assert.Throws<OrgOptException>(() => rels.AddUserRelsToDepts(new[] { inside.UserId }, new[] { account, other }));
             Assert.Equal(1, rels.AddUserRelsToDepts(new[] { outside.UserId }, new[] { account }));
+            Assert.Equal(1, rels.AddUserRelsToDepts(new[] { outside.UserId }, new[] { finance, account }));
             Assert.Equal(1, rels.RemoveUser(new[] { inside.UserId }));
             Assert.Throws<OrgOptException>(() => new UserService().ResetUserPassWord(new[] { outside.UserId }));
             Assert.Equal(0, rels.GetQueryUsersPage("", 10, 1, true, false).Total);
